@@ -34,11 +34,15 @@ public class AudioManager : MonoBehaviour
 
     public static void PlayPlaceSound()
     {
-
+        if (mute) return;
+        placedSound.Stop();
+        placedSound.Play();
     }
     public static void PlayFlipSound()
     {
-
+        if (mute) return;
+        flipSound.Stop();
+        flipSound.Play();
     }
 
     public static void StopShuffleSound()
@@ -48,10 +52,12 @@ public class AudioManager : MonoBehaviour
     }
     public static void StopPlaceSound()
     {
-
+        if (mute) return;
+        placedSound.Stop();
     }
     public static void StopFlipSound()
     {
-
+        if (mute) return;
+        flipSound.Stop();
     }
 }

@@ -12,7 +12,7 @@ public class DeckMovement : MonoBehaviour, IDraggable, IRecievable
     Vector3 offsetFromCard;
     Vector3 mousePressPosition;
 
-    void Start()
+    void Awake()
     {
         deck = GetComponent<Deck>();
     }

@@ -38,6 +38,7 @@ public class GameLog : MonoBehaviour
         canLog = LogsOn;
         prefab = textPrefab;
         scroller = GetComponentInChildren<ScrollRect>();
+        StartCoroutine(ScrollToBottom());
     }
 
     public static void Add(string log)
