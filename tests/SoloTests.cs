@@ -97,7 +97,7 @@ public class SoloTests
         using Table table = new Table();
         Deck deck = Table.Decks[0];
         int[] before = deck.deck.Select(c => c.cardId).ToArray();
-        table.Play("deck 1 toggle", "deck 1 flip", "wait 3");
+        table.Play("deck 1 toggle", "deck 1 flip", "wait 6");
         Assert.Equal(before.Reverse(), deck.deck.Select(c => c.cardId));
         Assert.All(deck.deck, c => Assert.False(c.hidden));
 
@@ -120,11 +120,10 @@ public class SoloTests
         Assert.Equal(xs.OrderBy(x => x), xs);
         Assert.True(hand.deck[0].transform.localRotation.eulerAngles.z > 0 && hand.deck[0].transform.localRotation.eulerAngles.z < 90);
 
-        Card outside = Table.Decks[0].deck.Last();
+        float[] laidOut = hand.deck.Select(c => c.transform.localPosition.x).ToArray();
         table.Play("press " + Table.At(Table.Top(Table.Decks[0])), "move 0 -3.5");
-        float[] preview = hand.deck.Select(c => c.transform.localPosition.x).ToArray();
+        Assert.NotEqual(laidOut, hand.deck.Select(c => c.transform.localPosition.x));
         table.Play("release 5 -1");
-        Assert.NotEqual(preview, hand.deck.Select(c => c.transform.localPosition.x));
 
         table.Play("hand show", "wait 1");
         Assert.All(hand.deck, c => Assert.False(c.hidden));

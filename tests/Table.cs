@@ -65,6 +65,17 @@ public sealed class Table : IDisposable
         return true;
     }
 
+    public static int FreePort()
+    {
+        System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public static Server Server => (Server)NetworkManager.Instance;
+
     public static List<Deck> Decks => Player.Decks();
 
     public static List<string> Log => UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().Where(t => t.transform.parent != null && t.transform.parent.name == "Content").Select(t => t.text).ToList();
@@ -108,6 +119,17 @@ public sealed class Start : IDisposable
     {
         process.StandardInput.WriteLine(line);
         process.StandardInput.Flush();
+    }
+
+    // Asks for the picture every half second, while the table runs, until it shows the text.
+    public bool Shows(Table table, string text)
+    {
+        for (int i = 0; i < 30; i++)
+        {
+            Type("show");
+            if (table.Until(() => Output.Contains(text), 0.5f)) return true;
+        }
+        return false;
     }
 
     public string Output
