@@ -70,6 +70,10 @@ public class NetworkTests
             Assert.True(table.Until(() => Table.Decks.Count == 1 && !(Table.Decks[0] is NetworkDeck)));
             Assert.Equal(52, Table.Decks[0].deck.Count);
             Assert.Contains("Deck picked by Bob", Table.Log);
+
+            table.Play("drag " + Table.At(Table.Top(Table.Decks[0])) + " 4 3");
+            Assert.True(table.Until(() => Table.Decks.Any(d => d is NetworkDeck && d.deck.Count == 1)));
+            Assert.Contains("Deck update/added: 1 by Bob", Table.Log);
         }
     }
 
