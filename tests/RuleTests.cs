@@ -45,7 +45,7 @@ public class RuleTests
     public void TableViewLeavesAnObjectHoveringOnItsEdgeOrOutsideWhereItIs()
     {
         using Table table = new Table();
-        TableMapper mapper = Object.FindObjectsOfType<TableMapper>().Single();
+        TableMapper mapper = UnityEngine.Object.FindObjectsOfType<TableMapper>().Single();
         Card card = Table.Decks[0].deck.Last();
         Vector3 before = card.transform.position;
         mapper.OnSelectedObjectHoverOverThis(card.gameObject, new Vector3(5.5f, -3.7f, 0));
