@@ -93,7 +93,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => button == 0 && held && !wasHeld;
         public static bool GetMouseButton(int button) => button == 0 && held;
-        public static bool GetMouseButtonUp(int button) => button == 0 && !held && wasHeld;
 
         // The host's side: where the pointer is, in screen pixels, and whether it is pressed from the next frame on.
         public static void SetPointer(Vector3 screenPosition, bool pressed)
