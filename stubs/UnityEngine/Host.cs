@@ -198,8 +198,7 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 Deactivate(go);
-                go.transform.Attach(null);
-                Host.roots.Remove(go.transform);
+                go.transform.Detach();
                 MarkDestroyed(go);
             }
             else if (obj is Component component && !(obj is Transform))
@@ -247,8 +246,7 @@ namespace UnityEngine
             {
                 GameObject childCopy = Clone(child.gameObject, map);
                 childCopy.name = child.gameObject.name;
-                childCopy.transform.parentTransform = copy.transform;
-                copy.transform.children.Add(childCopy.transform);
+                childCopy.transform.Attach(copy.transform);
             }
             return copy;
         }

@@ -268,9 +268,15 @@ namespace UnityEngine
             Host.ActiveChanged(gameObject, was);
         }
 
-        internal void Attach(Transform newParent)
+        internal void Detach()
         {
             (parentTransform is null ? Host.roots : parentTransform.children).Remove(this);
+            parentTransform = null;
+        }
+
+        internal void Attach(Transform newParent)
+        {
+            Detach();
             parentTransform = newParent;
             (newParent is null ? Host.roots : newParent.children).Add(this);
         }
