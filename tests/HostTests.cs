@@ -75,6 +75,16 @@ public class HostTests
     }
 
     [Fact]
+    public void HostGoesOnWhenAPlayerLeavesBeforeTakingASeat()
+    {
+        using Table table = new Table(host: "Ann", port: Table.FreePort());
+        Table.Server.ServerResponse(OfflineNetwork.ServerResponse.userConnected, 0, "b", "Bea", null);
+        Table.Server.ServerResponse(OfflineNetwork.ServerResponse.userLeft, 0, "b", "Bea", null);
+        table.Play("wait 3");
+        Assert.Contains("User Connected:Bea", Table.Log);
+    }
+
+    [Fact]
     public void ServerRefusesAFifthPlayerAndWhatIsNoLongerOnTheTable()
     {
         using Table table = new Table(host: "Ann", port: Table.FreePort());

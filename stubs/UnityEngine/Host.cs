@@ -159,10 +159,19 @@ namespace UnityEngine
             }
         }
 
-        // A coroutine stopped while it runs ends at its next yield.
+        // A coroutine stopped while it runs ends at its next yield; one that throws is logged and ends.
         internal static void Advance(Coroutine coroutine)
         {
-            if (coroutine.stopped || !coroutine.routine.MoveNext() || coroutine.stopped)
+            bool running = false;
+            try
+            {
+                running = !coroutine.stopped && coroutine.routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.Log(e);
+            }
+            if (!running || coroutine.stopped)
             {
                 coroutine.stopped = true;
                 coroutines.Remove(coroutine);
