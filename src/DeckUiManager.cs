@@ -74,12 +74,14 @@ public class DeckUiManager : MonoBehaviour
     public void CutDeck()
     {
         deck.Split((int)splitSlider.value,rightSafe);
+        splitSlider.maxValue = deck.deck.Count - 1;
     }
     public void SplitInHalf()
     {
         // For example, with maxValue 51 this gives 51/2+1 = 26, which is half of 52 cards. The
         // integer division rounds down before the +1.
         deck.Split((int)splitSlider.maxValue/2+1,rightSafe);
+        splitSlider.maxValue = deck.deck.Count - 1;
     }
 
     public void Distribute()

@@ -347,6 +347,7 @@ public class HandDeck : Deck, IRecievable, IDraggable
                 cardToBeAdded.transform.localPosition = mockPosition + cardToBeAdded.transform.localRotation * Vector3.up / 5;
                 notPlaced = false;
                 index++;
+                mockPosition = CalculatePosition(index, deck.Count + 2);
             }
             item.transform.localRotation = CalculateRotation(index, deck.Count + 2);
             item.transform.localPosition = mockPosition + item.transform.localRotation * Vector3.up / 8;

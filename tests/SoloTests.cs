@@ -80,7 +80,8 @@ public class SoloTests
         table.Play("deck 1 cut", "wait 0.2");
         Assert.Equal(new[] { 42, 10 }, Table.Decks.Select(d => d.deck.Count).OrderByDescending(n => n));
         table.Play("deck 1 half", "wait 0.2");
-        Assert.Equal(3, Table.Decks.Count);
+        Assert.Equal(new[] { 21, 21, 10 }, Table.Decks.Select(d => d.deck.Count).OrderByDescending(n => n));
+        Assert.Equal(20, deck.uiManager.GetComponentInChildren<UnityEngine.UI.Slider>(true).maxValue);
 
         Deck small = Table.Decks.Single(d => d.deck.Count == 10);
         int number = Table.Decks.IndexOf(small) + 1;
@@ -120,9 +121,13 @@ public class SoloTests
         Assert.Equal(xs.OrderBy(x => x), xs);
         Assert.True(hand.deck[0].transform.localRotation.eulerAngles.z > 0 && hand.deck[0].transform.localRotation.eulerAngles.z < 90);
 
-        float[] laidOut = hand.deck.Select(c => c.transform.localPosition.x).ToArray();
-        table.Play("press " + Table.At(Table.Top(Table.Decks[0])), "move 0 -3.5");
-        Assert.NotEqual(laidOut, hand.deck.Select(c => c.transform.localPosition.x));
+        Card held = Table.Decks[0].deck.Last();
+        table.Play("press " + Table.At(Table.Top(Table.Decks[0])), "move 0.05 -4", "wait 0.1");
+        float[] preview = hand.deck.Take(3).Append(held).Concat(hand.deck.Skip(3)).Select(c => c.transform.position.x).ToArray();
+        Assert.Equal(preview.OrderBy(x => x), preview);
+        Assert.All(preview.Skip(1).Zip(preview, (x, left) => x - left), gap => Assert.True(gap > 0.05f, "gap " + gap));
+        table.Play("wait 0.1");
+        Assert.Equal(preview, hand.deck.Take(3).Append(held).Concat(hand.deck.Skip(3)).Select(c => c.transform.position.x));
         table.Play("release 5 -1");
 
         table.Play("hand show", "wait 1");

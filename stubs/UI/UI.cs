@@ -9,14 +9,20 @@ namespace UnityEngine.UI
 
     public class Slider : Behaviour
     {
-        float sliderValue;
+        float sliderValue, max = 1;
         public float minValue;
-        public float maxValue = 1;
+
+        // Lowering the maximum clamps the value into the range.
+        public float maxValue
+        {
+            get { return max; }
+            set { max = value; this.value = sliderValue; }
+        }
 
         public float value
         {
             get { return sliderValue; }
-            set { sliderValue = Mathf.Clamp(value, minValue, maxValue); }
+            set { sliderValue = Mathf.Clamp(value, minValue, max); }
         }
     }
 
