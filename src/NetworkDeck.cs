@@ -57,7 +57,7 @@ public class NetworkDeck : Deck
     }
     public override void PickUp()
     {
-        NetworkManager.Instance.RequestPickUpDeck(deckId, Vector3.zero);
+        NetworkManager.Instance.RequestPickUpDeck(deckId, CardsManager.Instance.handDeck.transform.position);
     }
 
     /// <summary>
@@ -97,8 +97,9 @@ public class NetworkDeck : Deck
         newDeck.OrganizeDeck();
         newDeck.uiManager.HideCanvas();
 
-        // The new deck is announced to the other clients at once so all tables show the split.
-        NetworkManager.Instance.RequestPlaceDeckOnTable(newDeck, newDeck.transform.position);
+        // The new deck is announced to the other clients at once so all tables show the split; a
+        // share being dealt goes to its player instead.
+        if (!NetworkManager.Instance.distributing) NetworkManager.Instance.RequestPlaceDeckOnTable(newDeck, newDeck.transform.position);
 
         return newDeck;
     }

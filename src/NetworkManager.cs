@@ -20,6 +20,8 @@ public abstract class NetworkManager : MonoBehaviour
     public static PlayerData myData;
     protected bool readingMessage = false;
     public static bool flipAlert = false;
+    // Set while DistributeCards deals a deck, so a shared deck's split is not put on the table.
+    public bool distributing = false;
 
     protected NetworkManager() { }
 
@@ -82,6 +84,7 @@ public abstract class NetworkManager : MonoBehaviour
         {
             playerKeys.Add(item.Key);
         }
+        distributing = true;
         foreach (var key in playerKeys)
         {
             // usersData includes the local player. Each remote player receives an even share of
@@ -98,6 +101,9 @@ public abstract class NetworkManager : MonoBehaviour
                 connectedClients--;
             }
         }
+        distributing = false;
+        // Every table then shows what is left of a shared deck.
+        if (deck is NetworkDeck sharedDeck) RequestUpdateDeck(sharedDeck, deck.transform.position);
     }
     public void HideMenus()
     {

@@ -31,12 +31,12 @@ public class PlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts obj at position and lets it go there, as if it had been dropped.
+    /// Puts obj at position and drops it there, as if the player had released it at that point.
     /// </summary>
     public void PlaceObject(Vector3 position, GameObject obj)
     {
         obj.transform.position = position;
-        obj.GetComponent<IDraggable>().OnLetGo(position);
+        Drop(obj, RecievableUnder(Camera.main.WorldToScreenPoint(position), obj), position);
     }
 
     void Update()
@@ -51,23 +51,25 @@ public class PlayerController : MonoBehaviour
         else if (selectedObject != null && Input.GetMouseButton(0))
         {
             selectedObject.GetComponent<IDraggable>().OnDragged(point);
-            IRecievable recievable = RecievableUnderPointer();
+            IRecievable recievable = RecievableUnder(Input.mousePosition, selectedObject);
             if (recievable != null) recievable.OnSelectedObjectHoverOverThis(selectedObject, point);
         }
         else if (selectedObject != null)
         {
-            Drop(point);
+            GameObject dropped = selectedObject;
+            selectedObject = null;
+            Drop(dropped, RecievableUnder(Input.mousePosition, dropped), point);
         }
     }
 
-    RaycastHit[] HitsUnderPointer()
+    RaycastHit[] HitsUnder(Vector3 screenPoint)
     {
-        return Physics.RaycastAll(Camera.main.ScreenPointToRay(Input.mousePosition));
+        return Physics.RaycastAll(Camera.main.ScreenPointToRay(screenPoint));
     }
 
     void Press(Vector3 point)
     {
-        foreach (RaycastHit hit in HitsUnderPointer())
+        foreach (RaycastHit hit in HitsUnder(Input.mousePosition))
         {
             IDraggable draggable = hit.collider.GetComponent<IDraggable>();
             if (draggable == null) continue;
@@ -86,23 +88,20 @@ public class PlayerController : MonoBehaviour
         }
     }
 
-    // The nearest IRecievable under the pointer that is not the dragged object or inside it.
-    IRecievable RecievableUnderPointer()
+    // The nearest IRecievable under the screen point that is not the object or inside it.
+    IRecievable RecievableUnder(Vector3 screenPoint, GameObject obj)
     {
-        foreach (RaycastHit hit in HitsUnderPointer())
+        foreach (RaycastHit hit in HitsUnder(screenPoint))
         {
-            if (hit.transform.IsChildOf(selectedObject.transform)) continue;
+            if (hit.transform.IsChildOf(obj.transform)) continue;
             IRecievable recievable = hit.collider.GetComponent<IRecievable>();
             if (recievable != null) return recievable;
         }
         return null;
     }
 
-    void Drop(Vector3 point)
+    void Drop(GameObject dropped, IRecievable recievable, Vector3 point)
     {
-        GameObject dropped = selectedObject;
-        IRecievable recievable = RecievableUnderPointer();
-        selectedObject = null;
         IDraggable draggable = dropped.GetComponent<IDraggable>();
         Card card = dropped.GetComponent<Card>();
         Deck deck = dropped.GetComponent<Deck>();

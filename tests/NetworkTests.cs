@@ -66,14 +66,42 @@ public class NetworkTests
             Assert.True(ann.Shows(table, top.name + " ("), ann.Output);
             Assert.Contains(ann.Output.Split('\n'), l => l.Contains(top.name + " (") && !l.Contains("[back]"));
 
+            table.Play("wait 0.5", "drag " + Table.At(Table.Top(shared)) + " 0 -3.8");
+            Assert.True(table.Until(() => table.scene.hand.deck.Count == 1));
+            Assert.Equal(top.cardId, table.scene.hand.deck[0].cardId);
+
             table.Play("wait 0.5", "drag " + Table.Edge(shared) + " 0.8 -1.5");
             Assert.True(table.Until(() => Table.Decks.Count == 1 && !(Table.Decks[0] is NetworkDeck)));
-            Assert.Equal(52, Table.Decks[0].deck.Count);
+            Assert.Equal(51, Table.Decks[0].deck.Count);
             Assert.Contains("Deck picked by Bob", Table.Log);
 
             table.Play("drag " + Table.At(Table.Top(Table.Decks[0])) + " 4 3");
             Assert.True(table.Until(() => Table.Decks.Any(d => d is NetworkDeck && d.deck.Count == 1)));
             Assert.Contains("Deck update/added: 1 by Bob", Table.Log);
+        }
+    }
+
+    [Fact]
+    public void TheSharedTableGivesCardsToHandsAndDealsToThePlayers()
+    {
+        (Table table, Start bob) = HostWithBob();
+        using (table)
+        using (bob)
+        {
+            table.Play("drag " + Table.Edge(Table.Decks[0]) + " 0.8 3", "wait 0.5");
+            table.Play("drag " + Table.At(Table.Top(Table.Decks[0])) + " 0 -3.8", "wait 0.5");
+            Assert.Single(table.scene.hand.deck);
+
+            table.Play("deck 1 toggle", "deck 1 distribute", "wait 0.5");
+            Assert.Equal(26, Assert.IsType<NetworkDeck>(Assert.Single(Table.Decks)).deck.Count);
+            Assert.True(bob.Shows(table, "hand of 25"), bob.Output);
+            Assert.True(bob.Shows(table, "#1 shared deck of 26"), bob.Output);
+            Assert.DoesNotContain("#2", bob.Output);
+
+            table.Play("deck 1 toggle", "deck 1 pickup", "wait 0.5");
+            Assert.Empty(Table.Decks);
+            Assert.Equal(27, table.scene.hand.deck.Count);
+            Assert.True(bob.Shows(table, "\"Cards: 27\""), bob.Output);
         }
     }
 
