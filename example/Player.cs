@@ -31,6 +31,9 @@ public class Player
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return;
         float[] numbers = words.Skip(1).Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out float n) ? n : float.NaN).ToArray();
+        // A line that lacks a word its command needs, or a number where one stands, is not a command.
+        int count = words[0] switch { "press" or "move" or "release" or "double" => 2, "drag" => 4, "deck" or "wait" => 1, _ => 0 };
+        if (words.Length < count + (words[0] == "deck" || words[0] == "hand" ? 2 : 1) || numbers.Take(count).Any(float.IsNaN)) words[0] = "";
         switch (words[0])
         {
             case "press":
