@@ -205,22 +205,20 @@ public class Client : NetworkManager
                     }
 
                 }
-                
-
-                if (messageStream.Count > 0)
-                {
-                    strObj = messageStream.Dequeue();
-                }
-                else
-                {
-                    readingMessage = false;
-                }
             }
             catch (System.Exception e)
             {
                 Debug.Log(e);
             }
-          
+
+            if (messageStream.Count > 0)
+            {
+                strObj = messageStream.Dequeue();
+            }
+            else
+            {
+                readingMessage = false;
+            }
         }
     }
 
@@ -363,13 +361,11 @@ public class Client : NetworkManager
             };
 
             currentPack.pack.Add(cardData);
-
-            // pos and index are set inside the loop, so a deck with no cards is sent with default
-            // pos and index.
-            currentPack.pos = position;
-
-            currentPack.index = deck.deckId;
         }
+
+        currentPack.pos = position;
+
+        currentPack.index = deck.deckId;
 
         var strObj = JsonUtility.ToJson(new Packet
         {

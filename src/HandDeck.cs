@@ -158,11 +158,10 @@ public class HandDeck : Deck, IRecievable, IDraggable
             StartCoroutine(item.RotateCard(true,i));
             item.transform.localRotation = CalculateRotation(i, deck.Count);
             i++;
-            // 2 / deck.Count is an integer division, so the wait is 0 for more than 2 cards. On an
-            // empty hand the loop body never runs.
-            yield return new WaitForSeconds(2 / deck.Count);
+            // The cards start 2 / Count seconds apart, about two seconds for the whole hand.
+            yield return new WaitForSeconds(2f / deck.Count);
         }
-        yield return new WaitForSeconds(deck.Count / (50));
+        yield return new WaitForSeconds(deck.Count / (50f));
         EnableInteraction();
     }
 
@@ -177,9 +176,9 @@ public class HandDeck : Deck, IRecievable, IDraggable
             StartCoroutine(item.RotateCard(true,-1));
             item.transform.localRotation = CalculateRotation(i, deck.Count);
             i++;
-            yield return new WaitForSeconds(2 / deck.Count);
+            yield return new WaitForSeconds(2f / deck.Count);
         }
-        yield return new WaitForSeconds(deck.Count/(50));
+        yield return new WaitForSeconds(deck.Count/(50f));
         EnableInteraction();
     }
 
@@ -194,9 +193,9 @@ public class HandDeck : Deck, IRecievable, IDraggable
             StartCoroutine(item.RotateCard(false,-1));
             item.transform.localRotation = CalculateRotation(i, deck.Count);
             i++;
-            yield return new WaitForSeconds(2 / deck.Count);
+            yield return new WaitForSeconds(2f / deck.Count);
         }
-        yield return new WaitForSeconds(deck.Count/(50));
+        yield return new WaitForSeconds(deck.Count/(50f));
         EnableInteraction();
     }
 

@@ -133,9 +133,8 @@ public class NetworkDeck : Deck
             // Passing i makes each card toggle through FlipSync instead of being forced face up.
             StartCoroutine(card.RotateCard(true, i));
             i++;
-            // 2 / deck.Count is integer division, so the delay is 0 once the deck has more than
-            // two cards, and the step throws on an empty deck.
-            yield return new WaitForSeconds((float)(2 / deck.Count));
+            // The cards start 2 / Count seconds apart, about two seconds for the whole deck.
+            yield return new WaitForSeconds(2f / deck.Count);
         }
         yield return new WaitForSeconds(0.6f);
         EnableInteraction();
@@ -152,7 +151,7 @@ public class NetworkDeck : Deck
         {
             StartCoroutine(card.RotateCard(true));
             i++;
-            yield return new WaitForSeconds((float)(2 / deck.Count));
+            yield return new WaitForSeconds(2f / deck.Count);
         }
         yield return new WaitForSeconds(0.8f);
         EnableInteraction();
@@ -167,7 +166,7 @@ public class NetworkDeck : Deck
         {
             StartCoroutine(card.RotateCard(false));
             i++;
-            yield return new WaitForSeconds((float)(2 / deck.Count));
+            yield return new WaitForSeconds(2f / deck.Count);
         }
         yield return new WaitForSeconds(0.8f);
         EnableInteraction();
@@ -190,7 +189,7 @@ public class NetworkDeck : Deck
             {
                 StartCoroutine(card.MoveCard(Vector3.forward * card.transform.localPosition.z + Vector3.left * 1.2f));
             }
-            yield return new WaitForSeconds((float)(2 / deck.Count));
+            yield return new WaitForSeconds(2f / deck.Count);
         }
         // The order changes only after the split-out motion starts; ResetToCenter then moves the
         // cards back in the new order.

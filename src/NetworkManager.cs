@@ -129,7 +129,7 @@ public abstract class NetworkManager : MonoBehaviour
     {
         // Any copy of this card already on the table is removed first, so an id lives in only one
         // place.
-        RemoveCard(index);
+        RemoveCard(sharedCard.id);
         NetworkCard card =  CardsManager.Instance.CreateNetCardWithId(sharedCard.id, sharedCard.owner);
         NetworkDeck networkDeck = CardsManager.Instance.CreateNewNetworkSet(index);
         networkDeck.AddCard(card);
@@ -217,11 +217,11 @@ public abstract class NetworkManager : MonoBehaviour
     {
         foreach (var deck in decks)
         {
-            // The cast assumes table decks hold only NetworkCards. Every card with the id is
-            // toggled and newState is ignored, so repeated messages flip back and forth.
+            // The cast assumes table decks hold only NetworkCards. newState is the hidden state
+            // that the sender saw, so a card already turned from it stays as it is.
             foreach (NetworkCard card in deck.deck)
             {
-                if (cardId == card.cardId) 
+                if (cardId == card.cardId && card.hidden == newState) 
                 {
                     card.FlipSync();
                 }

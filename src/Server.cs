@@ -106,7 +106,8 @@ public class Server : NetworkManager
                 }
                 foreach (var item in packet.sharedDeck.pack)
                 {
-                    usersData[packet.recieverId].cards.Add(item.id);
+                    if (usersData.ContainsKey(packet.recieverId))
+                        usersData[packet.recieverId].cards.Add(item.id);
                     usersData[packet.senderId].cards.Remove(item.id);
                 }
                 string log = UserIdToName(packet.senderId) + " passed " + packet.sharedDeck.pack.Count + " cards to " + UserIdToName(packet.recieverId);
@@ -163,14 +164,14 @@ public class Server : NetworkManager
     {
         yield return new WaitForSeconds(delayTime);
         string userName = newUserName;
-        string log = "User Connected:" + userName;
+        string log = (id == null ? "User Connected:" : "User Left:") + userName;
         if(id != null)
         {
             if (usersData.ContainsKey(id))
             {
                 log = "User Left:" + usersData[id].playerName;
 
-                SpawnNetworkDeckAt(usersData[id].cards, playerList[playerList.Count-1].transform.position, usersData[id].playerName);
+                SpawnNetworkDeckAt(usersData[id].cards, playerList.Count > 0 ? playerList[playerList.Count-1].transform.position : Vector3.zero, usersData[id].playerName);
                 usersData.Remove(id);
             }
             while (readingMessage)
@@ -346,7 +347,7 @@ public class Server : NetworkManager
 
     public override void RequestPassCard(int cardId, bool state, string client=null, string sender = null)
     {
-        if (!DoesCardExist(cardId))
+        if (!DoesCardExist(cardId) || !usersData.ContainsKey(client))
             return; 
         Packet packet=new Packet
         {
@@ -393,6 +394,8 @@ public class Server : NetworkManager
             RequestRemoveDeck(deckId);
             return;
         }
+        if (!usersData.ContainsKey(client))
+            return;
         
         Packet packet=new Packet
         {
@@ -676,6 +679,7 @@ public class Server : NetworkManager
             message = "Card flipped by " + NetworkManager.myData.playerName;
         }
         GameLog.Add(message);
+        packet.log = message;
         OfflineNetwork.NetworkManager.SendToAllClients(JsonUtility.ToJson(packet));
 
         FlipCard(cardId, newState);

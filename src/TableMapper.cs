@@ -45,12 +45,13 @@ public class TableMapper : MonoBehaviour, IRecievable
     public void OnSelectedObjectHoverOverThis(GameObject selectedObject, Vector3 mousePosition)
     {
         //Mouse Position on Table
-        localMousePosition = mousePosition - startBounds;
+        Vector3 tablePosition = mousePosition - startBounds;
         // Only x and y are checked; points on the edge or outside the table keep the previous
         // position.
-        if (localMousePosition.x > 0 && localMousePosition.y > 0 && localMousePosition.y < sizeOfTable.y && localMousePosition.x < sizeOfTable.x)
+        if (tablePosition.x > 0 && tablePosition.y > 0 && tablePosition.y < sizeOfTable.y && tablePosition.x < sizeOfTable.x)
         {
             //Mapping position to carts game board position
+            localMousePosition = tablePosition;
             localMousePosition = MapPosition();
             // Z is cleared after mapping.
             localMousePosition.z = 0;

@@ -82,6 +82,8 @@ public class HostTests
         Table.Server.ServerResponse(OfflineNetwork.ServerResponse.userLeft, 0, "b", "Bea", null);
         table.Play("wait 3");
         Assert.Contains("User Connected:Bea", Table.Log);
+        Assert.Contains("User Left:Bea", Table.Log);
+        Assert.Single(Table.Server.usersData);
     }
 
     [Fact]
@@ -104,5 +106,23 @@ public class HostTests
         Assert.Equal(logged, Table.Log.Count);
         Assert.Empty(server.usersData["b"].cards);
         Assert.Empty(server.usersData["c"].cards);
+
+        // Cards passed to a player who has just left stay where they are, and later messages are read.
+        server.ServerResponse(OfflineNetwork.ServerResponse.userLeft, 0, "d", "Pd", null);
+        table.Play("drag " + Table.Edge(Table.Decks[0]) + " 0.8 3", "wait 0.1");
+        Deck shared = Table.Decks.Single();
+        foreach (Packet packet in new[]
+        {
+            new Packet { code = NetworkCode.CardPassed, senderId = "b", recieverId = "d", sharedDeck = new SharedDeck { pack = { new SharedCard { id = inHand } } } },
+            new Packet { code = NetworkCode.Request, request = ClientRequest.HandCard, senderId = "b", recieverId = "d", card = new SharedCard { id = shared.deck[0].cardId } },
+            new Packet { code = NetworkCode.Request, request = ClientRequest.HandDeck, senderId = "b", recieverId = "d", sharedDeck = new SharedDeck { index = shared.deckId } },
+            new Packet { code = NetworkCode.Log, log = "next packet" },
+        })
+        {
+            server.ServerResponse(OfflineNetwork.ServerResponse.messageReceived, 0, "b", "Pb", JsonUtility.ToJson(packet));
+        }
+        table.Play("wait 0.2");
+        Assert.Contains("next packet", Table.Log);
+        Assert.Equal(52, Table.Decks.Single().deck.Count);
     }
 }

@@ -78,6 +78,13 @@ public class NetworkTests
             table.Play("drag " + Table.At(Table.Top(Table.Decks[0])) + " 4 3");
             Assert.True(table.Until(() => Table.Decks.Any(d => d is NetworkDeck && d.deck.Count == 1)));
             Assert.Contains("Deck update/added: 1 by Bob", Table.Log);
+
+            // A packet that fails, here a user list that names one player twice, does not hold up the next.
+            Client client = (Client)NetworkManager.Instance;
+            PlayerSyncData twice = new PlayerSyncData { id = "x", name = "X" };
+            client.ClientResponse(OfflineNetwork.ClientResponse.messageReceived, 0, null, null, JsonUtility.ToJson(new Packet { code = NetworkCode.SendingUserList, usersConnected = { twice, twice } }), null);
+            client.ClientResponse(OfflineNetwork.ClientResponse.messageReceived, 0, null, null, JsonUtility.ToJson(new Packet { code = NetworkCode.Log, log = "next packet" }), null);
+            Assert.True(table.Until(() => Table.Log.Contains("next packet"), 2));
         }
     }
 

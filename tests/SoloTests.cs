@@ -130,7 +130,7 @@ public class SoloTests
         Assert.Equal(preview, hand.deck.Take(3).Append(held).Concat(hand.deck.Skip(3)).Select(c => c.transform.position.x));
         table.Play("release 5 -1");
 
-        table.Play("hand show", "wait 1");
+        table.Play("hand show", "wait 2.5");
         Assert.All(hand.deck, c => Assert.False(c.hidden));
         table.Play("drag 3 -3 3 -1", "wait 0.2");
         Assert.Empty(hand.deck);
