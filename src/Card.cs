@@ -16,7 +16,7 @@ public class Card : MonoBehaviour
     [SerializeField] private Text ownerName;
 
     private Sprite backSide;
-    private Sprite frontUI;
+    private Sprite frontSide;
     private bool seen = false;
     public bool isInHand;
 
@@ -28,7 +28,7 @@ public class Card : MonoBehaviour
         hidden = true;
         spriteRenderer = GetComponent<SpriteRenderer>();
         spriteRenderer.sprite = backSide;
-        frontUI = sprite;
+        frontSide = sprite;
         this.backSide = backSide;
         this.cardId = cardId;
         this.suit = suit;
@@ -48,7 +48,7 @@ public class Card : MonoBehaviour
     public void Show()
     {
         hidden = false;
-        spriteRenderer.sprite = frontUI;
+        spriteRenderer.sprite = frontSide;
         // The seen flag makes the SeenCard report happen at most once per card, however often it
         // is flipped.
         if (!seen)

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 public class DeckMovement : MonoBehaviour, IDraggable, IRecievable
 {
     Deck deck;
-    Vector3 offsetFromCard;
+    Vector3 offsetFromDeck;
     Vector3 mousePressPosition;
 
     void Awake()
@@ -33,7 +33,7 @@ public class DeckMovement : MonoBehaviour, IDraggable, IRecievable
     /// </summary>
     public void OnDragged(Vector3 position)
     {
-        transform.position = offsetFromCard + position;
+        transform.position = offsetFromDeck + position;
     }
 
     public void OnLetGo(Vector2 position)
@@ -94,7 +94,7 @@ public class DeckMovement : MonoBehaviour, IDraggable, IRecievable
         // Moving back 10 on z draws the dragged deck in front of the other table objects.
         transform.localPosition -= Vector3.forward * 10;
         deck.uiManager.HideCanvas();
-        offsetFromCard = transform.position - mousePressPosition;
+        offsetFromDeck = transform.position - mousePressPosition;
         if (deck != null)
         {
             deck.ShowSelection();

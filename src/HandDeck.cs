@@ -90,9 +90,9 @@ public class HandDeck : Deck, IRecievable, IDraggable
 
     public void EmptyHand()
     {
-        foreach(var i in deck)
+        foreach(var item in deck)
         {
-            Destroy(i.gameObject);
+            Destroy(item.gameObject);
         }
         deck.Clear();
     }
@@ -103,9 +103,9 @@ public class HandDeck : Deck, IRecievable, IDraggable
     public void PlaceCard(Card card, Vector3 position)
     {
         int index = 0;
-        foreach(var i in deck)
+        foreach(var item in deck)
         {
-            if(position.x < i.transform.position.x)
+            if(position.x < item.transform.position.x)
             {
                 deck.Insert(index, card);
                 break;

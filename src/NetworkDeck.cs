@@ -73,21 +73,21 @@ public class NetworkDeck : Deck
         int numberOfCards = deck.Count;
 
         Deck newDeck = CardsManager.Instance.CreateNewSet();
-        Vector3 homePos;
+        Vector3 deviation;
 
         if (rightSpawn)
         {
-            homePos = Vector3.right * 1.2f;
+            deviation = Vector3.right * 1.2f;
         }
         else
         {
-            homePos = Vector3.left * 1.2f;
+            deviation = Vector3.left * 1.2f;
         }
 
         // Walks down from the last index. For 10 cards and number 3, it takes indexes 9, 8 and 7.
         for (int i = numberOfCards - 1; i > numberOfCards - number - 1; i--)
         {
-            deck[i].transform.position = transform.position + homePos;
+            deck[i].transform.position = transform.position + deviation;
             newDeck.AddCard(deck[i]);
         }
 

@@ -91,11 +91,11 @@ public abstract class NetworkManager : MonoBehaviour
             // what is left, for example 12 cards and 3 users: 4 then 4.
             if (key != myData.playerID)
             {
-                Deck k = deck.Split(deck.deck.Count / connectedClients, true);
-                if (k != null)
+                Deck share = deck.Split(deck.deck.Count / connectedClients, true);
+                if (share != null)
                 {
-                    SendDeck(k, key);
-                    Debug.Log(k.deck.Count);
+                    SendDeck(share, key);
+                    Debug.Log(share.deck.Count);
                 }
                 // Lowering the divisor keeps later shares even as the deck shrinks.
                 connectedClients--;

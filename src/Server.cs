@@ -265,10 +265,10 @@ public class Server : NetworkManager
         if (client==null||client==NetworkManager.myData.playerID)
         {
             usersData[NetworkManager.myData.playerID].cards.Add(cardId);
-            SharedDeck SR = new SharedDeck();
-            SR.pack.Add(new SharedCard { id = cardId, state = state });
-            SR.pos = position;
-            RecieveAndPlaceDeck(SR);
+            SharedDeck sharedDeck = new SharedDeck();
+            sharedDeck.pack.Add(new SharedCard { id = cardId, state = state });
+            sharedDeck.pos = position;
+            RecieveAndPlaceDeck(sharedDeck);
         }
         else
         {
@@ -302,9 +302,9 @@ public class Server : NetworkManager
         {
             if (item.deckId == deckId)
             {
-                foreach (var pack in item.deck)
+                foreach (var card in item.deck)
                 {
-                    packet.sharedDeck.pack.Add(new SharedCard { id = pack.cardId, state = pack.hidden });
+                    packet.sharedDeck.pack.Add(new SharedCard { id = card.cardId, state = card.hidden });
                 }
                 break;
             }
@@ -410,12 +410,12 @@ public class Server : NetworkManager
         {
             if(item.deckId==deckId)
             {
-                foreach (var pack in item.deck)
+                foreach (var card in item.deck)
                 {
                     packet.sharedDeck.pack.Add(new SharedCard
                     {
-                        id=pack.cardId,
-                        state=pack.hidden
+                        id=card.cardId,
+                        state=card.hidden
                     });
                 }
                 break;
