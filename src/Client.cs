@@ -89,8 +89,7 @@ public class Client : NetworkManager
         {
             // Yielding first spreads processing over frames, at one packet per frame.
             yield return null;
-            Packet serverObj = new Packet();
-            serverObj = JsonUtility.FromJson<Packet>(strObj);
+            Packet serverObj = JsonUtility.FromJson<Packet>(strObj);
             Debug.Log("Response: " + serverObj.code + "queue:" + messageStream.Count);
             try
             {

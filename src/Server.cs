@@ -95,8 +95,7 @@ public class Server : NetworkManager
         while(readingMessage == true)
         {
             yield return null;
-            Packet packet = new Packet();
-            packet = JsonUtility.FromJson<Packet>(messageToRead);
+            Packet packet = JsonUtility.FromJson<Packet>(messageToRead);
             Debug.Log("Response: " + packet.code + "| request: " + packet.request);
             if(packet.code==NetworkCode.CardPassed)
             {
@@ -163,8 +162,7 @@ public class Server : NetworkManager
     IEnumerator DelayConnect(string newUserName, float delayTime, string id=null)
     {
         yield return new WaitForSeconds(delayTime);
-        string userName = newUserName;
-        string log = (id == null ? "User Connected:" : "User Left:") + userName;
+        string log = (id == null ? "User Connected:" : "User Left:") + newUserName;
         if(id != null)
         {
             if (usersData.ContainsKey(id))
@@ -575,8 +573,7 @@ public class Server : NetworkManager
 
     int CreateNewDeckIndex()
     {
-        int i = 0;
-        for (i = 0; i <= decks.Count; i++)
+        for (int i = 0; i <= decks.Count; i++)
         {
             bool found = false;
             foreach (var item in decks)

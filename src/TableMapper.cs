@@ -50,7 +50,7 @@ public class TableMapper : MonoBehaviour, IRecievable
         // position.
         if (tablePosition.x > 0 && tablePosition.y > 0 && tablePosition.y < sizeOfTable.y && tablePosition.x < sizeOfTable.x)
         {
-            //Mapping position to carts game board position
+            //Mapping position to cards game board position
             localMousePosition = tablePosition;
             localMousePosition = MapPosition();
             // Z is cleared after mapping.
